@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using BraroVel.Common;
 
@@ -45,6 +46,21 @@ namespace BraroVel.Common
                 data = new Dictionary<string, StockInfo>();
                 loadLocalData();
                 loadRemoteData();
+            }
+        }
+
+        /// <summary>
+        /// 读取随程序发布的股票列表（每行：代码,名称,市场），以市场加代码为键
+        /// </summary>
+        private void loadLocalData()
+        {
+            foreach (string line in File.ReadAllLines(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "stocks.txt")))
+            {
+                string[] fields = line.Split(',');
+                if (fields.Length == 3)
+                {
+                    data[fields[2] + fields[0]] = new StockInfo { code = fields[0], name = fields[1], market = fields[2] };
+                }
             }
         }
 

@@ -44,6 +44,7 @@ namespace BraroVel.Views
         }
         public static void ShowWindow(string title)
         {
+            Instance.ShowForm(title);
             // Forced top-most is turned off while the dashboard is open and turned back on only by
             // this window's close button.
             global::GalneTor.Common.Utils.ForceTopMost.NeedTopMost = false;

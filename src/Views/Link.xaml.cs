@@ -1,4 +1,3 @@
-using GalneTor.Common.Helper;
 using GalneTor.Common.Utils;
 using System;
 using System.Windows;

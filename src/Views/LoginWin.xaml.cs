@@ -34,7 +34,7 @@ namespace BraroVel.Views
             state = String.Format("pc_{0}_{1}",mac,RandomHelper.RandomString(10,true));
             wb.LoadCompleted -= Wb_LoadCompleted;
             wb.LoadCompleted += Wb_LoadCompleted;
-            wb.Navigate(string.Format("http://www.service.example/cs/mars-auth/oauth/render/WECHAT_OPEN/{0}",state));
+            wb.Navigate(string.Format(APIConstant.BaseURL + "/mars-auth/oauth/render/WECHAT_OPEN/{0}",state));
         }
 
         private void _bgWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)

@@ -1,4 +1,3 @@
-using GalneTor.Common.Media;
 using GalneTor.Common.Utils;
 using System;
 using System.Collections.Generic;
@@ -145,7 +144,7 @@ namespace BraroVel.Views
                 return;
             }
             string click = (header.Equals("列表面板", StringComparison.OrdinalIgnoreCase)) ? BtnEnums.BTN_MAX.ToString() : BtnEnums.BTN_CLOSE.ToString();
-            OnBtnClick("MinPage", new ClickEventArgs(click));
+            OnBtnClick("MinPage", new ClickEventArgs(click, null));
         }
         private void OnBtnClick(string sender, ClickEventArgs args)
         {

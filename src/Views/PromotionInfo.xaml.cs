@@ -244,8 +244,8 @@ namespace BraroVel.Views
     /// </summary>
     public class PointTableField
     {
-        public double Serond { get; set; }
         public string First { get; set; } = "";
+        public double Serond { get; set; }
         public string Third { get; set; } = "";
         public string Four { get; set; } = "";
     }

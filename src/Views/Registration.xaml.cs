@@ -191,6 +191,20 @@ namespace BraroVel.Views
 
         public List<string> SecurityQuestions { get; private set; }
 
+        /// <summary>
+        /// 密保问题列表，找回密码时同样使用
+        /// </summary>
+        public static readonly List<string> Questions = new List<string>
+        {
+            "请选择密保问题,用于找回密码",
+            "您母亲的姓名是什么？",
+            "您父亲的姓名是什么？",
+            "您的出生地是哪里？",
+            "您的小学名称是什么？",
+            "您的第一辆汽车品牌是什么？",
+            "您最喜欢的电影是什么？"
+        };
+
         private System.Windows.Input.ICommand _registerCommand;
         public System.Windows.Input.ICommand RegisterCommand
         {
@@ -238,16 +252,7 @@ namespace BraroVel.Views
             _bgWorker.RunWorkerCompleted += _bgWorker_RunWorkerCompleted;
 
             // 初始化安全问题列表
-            SecurityQuestions = new List<string>
-            {
-                "请选择密保问题,用于找回密码",
-                "您母亲的姓名是什么？",
-                "您父亲的姓名是什么？",
-                "您的出生地是哪里？",
-                "您的小学名称是什么？",
-                "您的第一辆汽车品牌是什么？",
-                "您最喜欢的电影是什么？"
-            };
+            SecurityQuestions = Questions;
 
             // 设置默认选择
             SelectedSecurityQuestion = SecurityQuestions[0];

@@ -1,4 +1,3 @@
-using GalneTor.Common;
 using GalneTor.Common.Http;
 using GalneTor.Common.Utils;
 using log4net;
@@ -156,10 +155,9 @@ namespace BraroVel.Views
 
         private int getStockMaxCount()
         {
-            // Both branches return the same count, so membership does not change the limit here.
             if (!Constant.vip)
             {
-                return Constant.VIP_COUNT;
+                return Constant.UN_VIP_COUNT;
             }
             return Constant.VIP_COUNT;
         }

@@ -19,9 +19,10 @@ namespace BraroVel.Views
 
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
-            // Handlers are added on every Loaded; if the control loads again, each submit posts
-            // more than once.
+            // Removing before adding keeps exactly one handler when Loaded fires again.
+            _bgWorker.DoWork -= _bgWorker_DoWork;
             _bgWorker.DoWork += _bgWorker_DoWork;
+            _bgWorker.RunWorkerCompleted -= _bgWorker_RunWorkerCompleted;
             _bgWorker.RunWorkerCompleted += _bgWorker_RunWorkerCompleted;
         }
 
