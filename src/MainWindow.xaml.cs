@@ -105,6 +105,8 @@ namespace BraroVel {
                 uc_MinPage.BtnClick += MinPage_BtnClick;
                 gd_content.Children.Add(uc_MinPage);
             }
+            // 宽度由迷你模式决定
+            SizeToContent = SizeToContent.Height;
             Show(uc_MinPage);
             uc_MinPage.Load(uc_ListInfo.uc_StockList.GetInfo(), uc_ListInfo.uc_StockList.PullRTDataInstance);
         }

@@ -66,6 +66,15 @@ namespace BraroVel.Tests
             APIConstant.SetToken(Constant.AccessToken);
         }
 
+        /// <summary>Signs in as Login2 does: an SMS code, then the phone, the code and the referrer.</summary>
+        private Token PhoneLogin(string phone, string referrer)
+        {
+            Assert.Equal(1, DataUtil.sendMsg(phone));
+            Token token = DataUtil.getToken(phone, server.SmsCodes[phone], referrer, out Error error);
+            Assert.Null(error);
+            return token;
+        }
+
         private static SystemInitResult Init()
         {
             return DataUtil.init(out string config);
@@ -99,13 +108,11 @@ namespace BraroVel.Tests
             string referrer = Constant.uid;
             string referrerToken = Constant.AccessToken;
 
-            Assert.Equal(1, DataUtil.sendMsg("13900000001"));
-            Assert.Equal(2, DataUtil.sendMsg("13900000001"));
             Assert.Null(DataUtil.getToken("13900000001", "000000", referrer, out Error wrong));
             Assert.NotNull(wrong.error_code);
 
-            UseToken(DataUtil.getToken("13900000001", server.SmsCodes["13900000001"], referrer, out Error error));
-            Assert.Null(error);
+            UseToken(PhoneLogin("13900000001", referrer));
+            Assert.Equal(2, DataUtil.sendMsg("13900000001"));
             Init();
             string invitee = Constant.uid;
             Assert.NotEqual(referrer, invitee);
@@ -199,8 +206,7 @@ namespace BraroVel.Tests
             Init();
             string owner = Constant.uid;
             string ownerToken = Constant.AccessToken;
-            Assert.Equal(1, DataUtil.sendMsg("13900000002"));
-            DataUtil.getToken("13900000002", server.SmsCodes["13900000002"], owner, out Error error);
+            PhoneLogin("13900000002", owner);
             APIConstant.SetToken(ownerToken);
 
             Assert.Equal(200, DataUtil.point2Member(1, out string rst));

@@ -4,20 +4,14 @@ using System.Windows.Threading;
 
 namespace GalneTor.Common.Utils {
     /// <summary>
-    /// 窗口强制置顶：NeedTopMost 为 true 时，定时把窗口重新放到最上层
+    /// 窗口强制置顶：NeedTopMost 为 true 时窗口保持在其它窗口之上，为 false 时（弹出其它窗口期间）让开
     /// </summary>
     public class ForceTopMost {
         public static bool NeedTopMost = true;
 
         public static void Start(Window window) {
             DispatcherTimer timer = new DispatcherTimer { Interval = TimeSpan.FromSeconds(1) };
-            timer.Tick += (s, e) => {
-                if (NeedTopMost) {
-                    // 先取消再设置，窗口才会回到其它置顶窗口之上
-                    window.Topmost = false;
-                    window.Topmost = true;
-                }
-            };
+            timer.Tick += (s, e) => window.Topmost = NeedTopMost;
             timer.Start();
         }
     }
