@@ -128,8 +128,8 @@ namespace BraroVel {
         }
 
         #region 请求与应答 {code, msg, data}
-        private static JObject post(string url, string body, string contentType = FORM) {
-            string reply = HttpUtil.Post(url, body, contentType, DEFAULT_HEADER);
+        private static JObject post(string url, string body) {
+            string reply = HttpUtil.Post(url, body, FORM, DEFAULT_HEADER);
             try {
                 return reply == null ? null : JObject.Parse(reply);
             } catch (JsonException) {
