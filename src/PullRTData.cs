@@ -17,9 +17,11 @@ namespace BraroVel {
 
         private List<FollowerInfo> _targets = new List<FollowerInfo>();
         private bool _started;
+        private readonly AutoResetEvent _wake = new AutoResetEvent(false);
 
         public void SetTarget(List<FollowerInfo> targets) {
             _targets = new List<FollowerInfo>(targets);
+            _wake.Set();
         }
 
         public void Start() {
@@ -37,7 +39,7 @@ namespace BraroVel {
                     } catch (Exception ex) {
                         Console.WriteLine(ex.Message);
                     }
-                    Thread.Sleep(Constant.vip ? Constant.VIP_TIME : Constant.UN_VIP_TIME);
+                    _wake.WaitOne(Constant.vip ? Constant.VIP_TIME : Constant.UN_VIP_TIME);
                 }
             });
         }

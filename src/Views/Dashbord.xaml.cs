@@ -44,13 +44,14 @@ namespace BraroVel.Views
         }
         public static void ShowWindow(string title)
         {
-            Instance.ShowForm(title);
+            Dashbord window = Instance;
+            window.ShowForm(title);
             // Forced top-most is turned off while the dashboard is open and turned back on only by
             // this window's close button.
             global::GalneTor.Common.Utils.ForceTopMost.NeedTopMost = false;
-            Instance.Show();
-            Instance.WindowState = WindowState.Normal;
-            Instance.Activate();
+            window.Show();
+            window.WindowState = WindowState.Normal;
+            window.Activate();
         }
         public void ShowForm(string title)
         {

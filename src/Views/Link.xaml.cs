@@ -67,7 +67,8 @@ namespace BraroVel.Views
 
         private void btn_colse_Click(object sender, RoutedEventArgs e)
         {
-            // Listeners are notified before hiding.
+            // Listeners are notified before hiding; forced top-most comes back on as in OnClosing.
+            ForceTopMost.NeedTopMost = true;
             WinClosed?.Invoke();
             this.Hide();
         }

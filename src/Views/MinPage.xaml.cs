@@ -222,7 +222,7 @@ namespace BraroVel.Views
         private void RefreshSettingUI()
         {
             tb_row_count.Text = _rowCount.ToString();
-            needAnimating = UcConfigCache.GetValue(UcConfigField.MinAni).Equals("1");
+            needAnimating = Constant.vip && UcConfigCache.GetValue(UcConfigField.MinAni).Equals("1");
             cb_lb.IsChecked = needAnimating;
             btn_upColor.SelectColor = UcConfigCache.UpColor;
             btn_downColor.SelectColor = UcConfigCache.DownColor;
@@ -365,6 +365,7 @@ namespace BraroVel.Views
                 if (outrow != _rowCount)
                 {
                     _rowCount = outrow <= 0 ? 1 : Math.Min(outrow, _followerInfos?.Count ?? 1);
+                    UcConfigCache.Update(UcConfigField.MinRow, _rowCount.ToString());
                     RefreshDisplay(_displayField);
                 }
             }

@@ -19,10 +19,10 @@ namespace BraroVel.Views
         private List<FollowerInfo> infos;
 
         /// <summary>
-        /// Default target for the web-page label. It is replaced only when a notice brings an
-        /// absolute http or https link.
+        /// Target for the web-page label, set only when a notice brings an absolute http or https
+        /// link; otherwise the home page, read at the click so that it carries the current token.
         /// </summary>
-        private string netLink = Constant.HomeUrl;
+        private string netLink;
 
         public event BtnClickHandler BtnClick;
         public delegate void BtnClickHandler(string name , List<FollowerInfo> args);
@@ -88,7 +88,7 @@ namespace BraroVel.Views
                 Link.ShowWindow("联系客服");
             }
             else {
-                Process.Start(this.netLink);
+                Process.Start(this.netLink ?? Constant.HomeUrl);
             }
         }
     }

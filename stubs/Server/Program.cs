@@ -35,6 +35,8 @@ namespace BraroVel.Stubs
         /// <summary>Points a referrer earns for each user who signs up with its id.</summary>
         const double INVITE_POINTS = 10;
         const int SMS_PER_DAY = 5;
+        /// <summary>The price of a month of membership (Constant.PRICE_MONTH).</summary>
+        const double PRICE_MONTH = 9.9;
 
         readonly HttpListener listener = new HttpListener();
         readonly string version, notes, notice;
@@ -136,6 +138,14 @@ namespace BraroVel.Stubs
                     Token(ctx, account, "用户名或密码不正确");
                     return;
                 case "/cs/mars-auth/oauth/phone/token": PhoneLogin(ctx, form); return;
+                // The pages the program opens in the browser, which sends no Mars-Auth header.
+                case "/":
+                    User owner;
+                    Page(ctx, tokens.TryGetValue(ctx.Request.QueryString["token"] ?? "", out owner)
+                        ? "已登录：" + (owner.userName ?? owner.phone ?? "微信用户") + "（uid " + owner.uid + "）" : "未登录");
+                    return;
+                case "/index.html": Page(ctx, "会员价格：" + PRICE_MONTH + " 元/月。此处不提供支付，会员状态不会改变。"); return;
+                case "/promotion.html": Page(ctx, "推广：新用户以手机号登录时填写您的推广 ID，您即获得 " + INVITE_POINTS + " 积分，积分可兑换会员。"); return;
             }
 
             User user;
@@ -371,6 +381,12 @@ namespace BraroVel.Stubs
         {
             ctx.Response.StatusCode = status;
             ReplyBytes(ctx, contentType, Encoding.UTF8.GetBytes(text));
+        }
+
+        static void Page(HttpListenerContext ctx, string text)
+        {
+            Reply(ctx, 200, "<!DOCTYPE html><html><head><meta charset=\"utf-8\"><title>BraroVel</title></head><body><p>"
+                + HttpUtility.HtmlEncode(text) + "</p></body></html>", "text/html; charset=utf-8");
         }
 
         static void ReplyBytes(HttpListenerContext ctx, string contentType, byte[] bytes)

@@ -177,21 +177,24 @@ namespace BraroVel.Tests
         }
 
         [Fact]
-        public void PullRTData_RaisesQuotesForTheTargets()
+        public void PullRTData_TargetsSetAfterStart_AreQuotedLongBeforeTheInterval()
         {
             var pull = new PullRTData();
             var received = new ManualResetEventSlim();
             Dictionary<string, FollowerInfo> data = null;
             pull.DataChanged += d => { data = d; received.Set(); };
-            pull.SetTarget(new List<FollowerInfo> {
-                new FollowerInfo { code = "600000", market = "sh", price = Constant.UnKnowePrice, priceAbove = 0.01 },
-                new FollowerInfo { code = "999999", market = "sh", price = Constant.UnKnowePrice } });
+            Constant.vip = false;
             Constant.NeedPullData = true;
             Constant.HasPullData = false;
 
+            // As the list does: the loop starts before login, with no targets, and waits.
             pull.Start();
+            Thread.Sleep(500);
+            pull.SetTarget(new List<FollowerInfo> {
+                new FollowerInfo { code = "600000", market = "sh", price = Constant.UnKnowePrice, priceAbove = 0.01 },
+                new FollowerInfo { code = "999999", market = "sh", price = Constant.UnKnowePrice } });
 
-            Assert.True(received.Wait(TimeSpan.FromSeconds(20)));
+            Assert.True(received.Wait(TimeSpan.FromSeconds(5)));
             FollowerInfo quote = data["600000"];
             Assert.True(quote.price > 0 && quote.yesterdayPrice > 0);
             Assert.True(quote.ToAlert());
