@@ -31,7 +31,7 @@ namespace BraroVel {
 
            Console.WriteLine(elements[index].Name);
 
-           int ut = index == elements.Count - 1 ? 0 : index + 1;
+           int ut = index == 0 ? elements.Count - 1 : index - 1;
 
             StartAnimationOut(elements[ut], 0.5f, index);
 

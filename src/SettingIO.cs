@@ -17,7 +17,11 @@ namespace BraroVel {
         /// <param name="strValue">要写入的值</param>   
         public static void write(string key, string strValue) {
             Configuration configuration = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
-            configuration.AppSettings.Settings[key].Value = strValue;
+            if (configuration.AppSettings.Settings[key] == null) {
+                configuration.AppSettings.Settings.Add(key, strValue);
+            } else {
+                configuration.AppSettings.Settings[key].Value = strValue;
+            }
             configuration.Save(ConfigurationSaveMode.Modified);
         }
         /// <summary>        

@@ -21,8 +21,8 @@ namespace BraroVel
             timer = new DispatcherTimer();
             scaleTransform = new ScaleTransform();
 
-            scaleTransform.CenterX = 0.5;
-            scaleTransform.CenterY = 0.5;
+            // 以文本中心为缩放中心
+            this.RenderTransformOrigin = new Point(0.5, 0.5);
 
             // 设置文本变换
             this.RenderTransform = scaleTransform;
@@ -102,7 +102,6 @@ namespace BraroVel
                 scaleTransform.ScaleY = 1;
                 this.Foreground = foreGrd;
                 timer.Stop();
-                timer = null;
             };
 
             timer.Start();

@@ -14,8 +14,8 @@ namespace BraroVel.Views
         {
             get
             {
-                // A closed window cannot be reopened, so a fresh one is built.
-                if (_instance == null || !_instance.IsLoaded)
+                // A closed window cannot be reopened; closing clears _instance, so a fresh one is built.
+                if (_instance == null)
                 {
                     _instance = new Dashbord();
                 }
@@ -40,6 +40,7 @@ namespace BraroVel.Views
             InitializeComponent();
             // 防止主窗口失去焦点或被其他窗口遮盖
             this.Topmost = true;
+            this.Closed += (s, e) => _instance = null;
            
         }
         public static void ShowWindow(string title)

@@ -49,8 +49,8 @@ namespace BraroVel.Views
                 return;
             }
 
-            // Both buttons stay disabled until the request finishes. Only the error branch enables
-            // them again.
+            // Both buttons stay disabled until the request finishes. Every reply but a success
+            // enables them again.
             this.btn_register.IsEnabled = this.btn_login.IsEnabled = false;
             this.btn_login.Content = "登录中……";
 
@@ -79,7 +79,7 @@ namespace BraroVel.Views
 
         /// <summary>
         /// The result is a (code, payload) pair: 1 carries the Token, 4 carries the server's error
-        /// description.
+        /// description, or a general failure text when the server gave none.
         /// </summary>
         private void _bgWorker_DoWork(object sender, DoWorkEventArgs e)
         {     
@@ -90,7 +90,7 @@ namespace BraroVel.Views
 
             if (myerror != null && myerror.error_code != null)
             {
-                e.Result = new Tuple<int, object>(4, myerror.error_description);
+                e.Result = new Tuple<int, object>(4, myerror.error_description ?? "登录失败，请稍后再试！");
                 return;
             }
             e.Result = new Tuple<int, object>(1, token);
@@ -114,6 +114,9 @@ namespace BraroVel.Views
 
                 if (token == null || token.access_token == null)
                 {
+                    this.btn_register.IsEnabled = this.btn_login.IsEnabled = true;
+                    this.btn_login.Content = "登录";
+                    this.MessageTextBlock.Text = "登录失败，请稍后再试！";
                     if (this.LoginComplated != null)
                         this.LoginComplated(false);
                     return;

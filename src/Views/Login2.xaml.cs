@@ -114,11 +114,12 @@ namespace BraroVel.Views
                 this.MessageTextBlock.Text = "请输入正确的手机号码";
                 return;
             }
+            // One request at a time: a click while the worker is busy is ignored.
+            if (this._bgWorker.IsBusy) return;
             _isCountingDown = true;
             btnGetCode.IsEnabled = false;
             _timer.Start();
             Tuple<int, string, string, string> tuple = new Tuple<int, string, string, string>(0, PhoneNumber,null,null);
-            // RunWorkerAsync throws if the worker is still busy from an earlier request.
             this._bgWorker.RunWorkerAsync(tuple);
         }
 
@@ -148,6 +149,7 @@ namespace BraroVel.Views
             }
 
             Tuple<int, string, string, string> tuple = new Tuple<int, string, string, string>(1, PhoneNumber, VerifyCode, this.txtPersion.Text);
+            if (this._bgWorker.IsBusy) return;
             this._bgWorker.RunWorkerAsync(tuple);
         }
 

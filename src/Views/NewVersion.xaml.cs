@@ -62,7 +62,7 @@ namespace BraroVel.Views
             }
             catch (Exception ex)
             {
-                Console.WriteLine(ex.Message);
+                MessageBox.Show(ex.Message, "更新失败", MessageBoxButton.OK, MessageBoxImage.Warning);
             }
         }
 

@@ -176,8 +176,9 @@ namespace BraroVel.Views
         /// </summary>
         private void UserControl_Unloaded(object sender, RoutedEventArgs e)
         {
-            // Unloading cancels a pending load. A later Loaded still works because each load
-            // creates a fresh source.
+            // Unloading cancels a pending load and leaves the static event, which Loaded joins
+            // again. A later Loaded still works because each load creates a fresh source.
+            ChangeMember.ChangeMemberComplated -= _ChangeMember_ChangeMemberComplated;
             Dispose();
         }
 

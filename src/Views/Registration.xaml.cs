@@ -253,6 +253,7 @@ namespace BraroVel.Views
 
             // 初始化安全问题列表
             SecurityQuestions = Questions;
+            OnPropertyChanged(nameof(SecurityQuestions));
 
             // 设置默认选择
             SelectedSecurityQuestion = SecurityQuestions[0];
@@ -419,6 +420,7 @@ namespace BraroVel.Views
             return string.IsNullOrEmpty(UsernameError) &&
                    string.IsNullOrEmpty(PasswordError) &&
                    string.IsNullOrEmpty(ConfirmPasswordError) &&
+                   string.IsNullOrEmpty(EmailError) &&
                    string.IsNullOrEmpty(SecurityQuestionError) &&
                    string.IsNullOrEmpty(SecurityAnswerError) &&
                    !string.IsNullOrWhiteSpace(Username) &&

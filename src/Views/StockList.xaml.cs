@@ -61,19 +61,19 @@ namespace BraroVel.Views
             // written on the UI thread and a poll cannot overlap a refresh.
             Application.Current.Dispatcher.Invoke(() =>
             {
-                // _infos is rebuilt from the panel rows on every tick, so a stock absent from data
-                // drops out of _infos until a later tick includes it again.
+                // _infos is rebuilt from the panel rows on every tick; a stock absent from data
+                // stays in it with its last price.
                 _infos.Clear();
                 foreach (StackPanel sp in sp_list.Children)
                 {
                     FollowerInfo info = sp.Tag as FollowerInfo;
                     // Every child of sp_list is assumed to be a StackPanel whose Tag is a
                     // FollowerInfo; any other child throws here.
+                    _infos.Add(info);
                     if (data.TryGetValue(info.code, out FollowerInfo npFInfo))
                     {
                         info.price = npFInfo.price;
                         info.yesterdayPrice = npFInfo.yesterdayPrice;
-                        _infos.Add(info);
 
                         // Children 0 to 3 must be the name, price, change and change-percent cells
                         // in that order, as built by createStackPanel.
@@ -211,29 +211,34 @@ namespace BraroVel.Views
 
         #region 自选股数据
         /// <summary>
-        /// Runs on a worker thread and drops every failure, so the local list and the server copy
-        /// can differ without notice.
+        /// Runs on a worker thread; when nothing reaches the server the user is told, since the
+        /// local list and the server copy then differ.
         /// </summary>
         private void saveData(List<FollowerInfo> infos)
         {
-            // infos is captured by reference; edits made before serialization runs are included in
-            // what is sent.
+            // The list is copied here on the UI thread, so a price tick that refills _infos cannot
+            // change what is sent.
+            List<FollowerInfo> rows = infos.ToList();
             System.Threading.Tasks.Task.Run(() =>
             {
                 try
                 {
                     List<FollowerData> datas = new List<FollowerData>();
-                    foreach (FollowerInfo item in infos)
+                    foreach (FollowerInfo item in rows)
                     {
                         datas.Add(item.ToData());
                     }
 
                     string sendData = JsonConvert.SerializeObject(datas);
-                    HttpUtil.Post(IpRoot + UPDATE_FOLLOWER, sendData, null, DEFAULT_HEADER);
+                    if (HttpUtil.Post(IpRoot + UPDATE_FOLLOWER, sendData, null, DEFAULT_HEADER) != null)
+                    {
+                        return;
+                    }
                 }
                 catch (Exception)
                 {
                 }
+                Application.Current?.Dispatcher.BeginInvoke(new Action(() => MessageBox.Show("自选股保存失败，请稍后再试！")));
             });
         }
         #endregion

@@ -29,6 +29,12 @@ namespace BraroVel.Views
         private void _bgWorker_RunWorkerCompleted(object sender, System.ComponentModel.RunWorkerCompletedEventArgs e)
         {
             btn_submit.IsEnabled = true;
+            // The text is kept when the post failed or got no reply, so it can be sent again.
+            if (e.Error != null || e.Result == null)
+            {
+                MessageBox.Show("提交失败，请稍后再试！");
+                return;
+            }
             txtContent.Text = "";
         }
 
@@ -41,7 +47,7 @@ namespace BraroVel.Views
             }
             SuggestData data = e.Argument as SuggestData;
             string sendData = JsonConvert.SerializeObject(data);
-            HttpUtil.Post(APIConstant.POST_SUGGEST, sendData, null, APIConstant.DEFAULT_HEADER);
+            e.Result = HttpUtil.Post(APIConstant.POST_SUGGEST, sendData, null, APIConstant.DEFAULT_HEADER);
         }
 
         private void btn_cancel_Click(object sender, RoutedEventArgs e)
