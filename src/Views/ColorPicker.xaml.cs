@@ -3,8 +3,6 @@ using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using BraroVel.GalneTor.Common.Media;
-using WDColor = BraroVel.GalneTor.Common.Media.HsbaColor;
 
 namespace BraroVel.Views
 {
@@ -35,16 +33,16 @@ namespace BraroVel.Views
 
             // The saturation/brightness panel is filled with the pure hue at full S and B, so its
             // backdrop ignores the current S and B.
-            var hahahas = new WDColor(H, 1, 1, 1);
-            viewSelectColor.Fill = hahahas.SolidColorBrush;
+            var hsbaColor = new HsbaColor(H, 1, 1, 1);
+            viewSelectColor.Fill = hsbaColor.SolidColorBrush;
 
             // The selected color combines the new hue with the S and B last set by the panel
             // thumb.
-            hahahas = new WDColor(H, S, B, 1);
+            hsbaColor = new HsbaColor(H, S, B, 1);
 
-            SelectColor = hahahas.SolidColorBrush;
+            SelectColor = hsbaColor.SolidColorBrush;
 
-            ColorChange(hahahas.RgbaColor);
+            ColorChange(hsbaColor.RgbaColor);
         }
         private void ThumbPro_ValueChanged_1(double xpercent, double ypercent)  //S-freate B-hight
         { 
@@ -53,11 +51,11 @@ namespace BraroVel.Views
             // 0.75.
             B = 1 - ypercent; //下上
 
-            var hahahas = new WDColor(H, S, B, 1);
+            var hsbaColor = new HsbaColor(H, S, B, 1);
 
-            SelectColor = hahahas.SolidColorBrush;
+            SelectColor = hsbaColor.SolidColorBrush;
 
-            ColorChange(hahahas.RgbaColor);
+            ColorChange(hsbaColor.RgbaColor);
         }
         public SolidColorBrush SelectColor
         {
@@ -116,28 +114,28 @@ namespace BraroVel.Views
             _B = result3;
             A = result4;
 
-            var ccc = new RgbaColor(R, G, _B, A);
+            var rgbaColor = new RgbaColor(R, G, _B, A);
 
-            SelectColor = ccc.SolidColorBrush;
-            TextHex.Text = ccc.HexString;
+            SelectColor = rgbaColor.SolidColorBrush;
+            TextHex.Text = rgbaColor.HexString;
         }
 
         private void HexTextLostFocus(object sender, RoutedEventArgs e)
         {
-            var ccc = new RgbaColor(TextHex.Text);
-            SelectColor = ccc.SolidColorBrush;
-            TextR.Text = ccc.R.ToString();
-            TextG.Text = ccc.G.ToString();
-            TextB.Text = ccc.B.ToString();
-            TextA.Text = ccc.A.ToString();
+            var rgbaColor = new RgbaColor(TextHex.Text);
+            SelectColor = rgbaColor.SolidColorBrush;
+            TextR.Text = rgbaColor.R.ToString();
+            TextG.Text = rgbaColor.G.ToString();
+            TextB.Text = rgbaColor.B.ToString();
+            TextA.Text = rgbaColor.A.ToString();
         }
-        private void ColorChange(RgbaColor Hcolor)
+        private void ColorChange(RgbaColor color)
         {
-            TextR.Text = Hcolor.R.ToString();
-            TextG.Text = Hcolor.G.ToString();
-            TextB.Text = Hcolor.B.ToString();
-            TextA.Text = Hcolor.A.ToString();
-            TextHex.Text = Hcolor.HexString;
+            TextR.Text = color.R.ToString();
+            TextG.Text = color.G.ToString();
+            TextB.Text = color.B.ToString();
+            TextA.Text = color.A.ToString();
+            TextHex.Text = color.HexString;
         }
         #endregion
 

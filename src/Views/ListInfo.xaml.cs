@@ -148,7 +148,7 @@ namespace BraroVel.Views
             }
         }
 
-        private void onForceTopk(bool flag) {
+        private void onForceTop(bool flag) {
 
             if(ForceTop != null)
                 ForceTop(flag);

@@ -162,10 +162,10 @@ namespace BraroVel.Views
             {
                 PointTableField p = new PointTableField();
                 p.First = item.date;
-                p.Serond = item.points ;
+                p.Second = item.points ;
                 p.Third = item.changeType;
                 // The status column always shows this fixed text, whatever the record holds.
-                p.Four= "成功";
+                p.Fourth= "成功";
                 list.Add(p);
             }
             return list;

@@ -162,7 +162,7 @@ namespace BraroVel.Views
                 field.First = vo.date;
                 // Points go into the numeric column, date and inviter id into the text columns,
                 // matching the title order date, points, id.
-                field.Serond = vo.points;
+                field.Second = vo.points;
                 field.Third = vo.uid;
                 list.Add(field);
             }
@@ -245,8 +245,8 @@ namespace BraroVel.Views
     public class PointTableField
     {
         public string First { get; set; } = "";
-        public double Serond { get; set; }
+        public double Second { get; set; }
         public string Third { get; set; } = "";
-        public string Four { get; set; } = "";
+        public string Fourth { get; set; } = "";
     }
 }
