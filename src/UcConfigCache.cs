@@ -39,7 +39,7 @@ namespace BraroVel {
 
         public static SolidColorBrush MouseEnterBrush() {
             if (_MouseEnterBrush == null) {
-                Color c = Color.FromArgb((Byte)220, (Byte)255, (Byte)255, (Byte)0);
+                Color c = Color.FromArgb(220, 255, 255, 0);
                 _MouseEnterBrush = new SolidColorBrush();
                 _MouseEnterBrush.Color = c;
             }

@@ -2,6 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using GalneTor.Common.Utils;
 namespace BraroVel.Views
 {
     /// <summary>
@@ -49,7 +50,7 @@ namespace BraroVel.Views
             window.ShowForm(title);
             // Forced top-most is turned off while the dashboard is open and turned back on only by
             // this window's close button.
-            global::GalneTor.Common.Utils.ForceTopMost.NeedTopMost = false;
+            ForceTopMost.NeedTopMost = false;
             window.Show();
             window.WindowState = WindowState.Normal;
             window.Activate();
@@ -87,7 +88,7 @@ namespace BraroVel.Views
 
         private void btn_colse_Click(object sender, RoutedEventArgs e)
         {
-            global::GalneTor.Common.Utils.ForceTopMost.NeedTopMost = true;
+            ForceTopMost.NeedTopMost = true;
             this.Close();
 
         }

@@ -14,7 +14,7 @@ namespace BraroVel.Views
     public partial class ListInfo : UserControl
     {
         //右键菜单事件
-        public new delegate void ToolBarNoticeHandler(string code, string title, string msg); //声明委托，一般可在类名前添加 public 关键字。
+        public delegate void ToolBarNoticeHandler(string code, string title, string msg); //声明委托，一般可在类名前添加 public 关键字。
         public event ToolBarNoticeHandler ToolBarNotice;
         public delegate void ForceTopHandler(bool flag);
         public event ForceTopHandler ForceTop;
@@ -219,8 +219,7 @@ namespace BraroVel.Views
         /// </summary>
         private void _bgWorker_DoWork(object sender, DoWorkEventArgs e)
         {
-            List < StockInfo > infos = DataUtil.queryStock(e.Argument.ToString());
-            e.Result = infos;
+            e.Result = DataUtil.queryStock(e.Argument.ToString());
         }
 
         private void Uc_StockList_ToolBarNotice(string code, string title, string msg)

@@ -100,7 +100,7 @@ namespace BraroVel.Views
         /// </summary>
         private void ValidatePhoneNumber()
         {
-            IsPhoneValid = BraroVel.Common.StrUtil.IsTelPhone(PhoneNumber);
+            IsPhoneValid = IsTelPhone(PhoneNumber);
         }
 
         /// <summary>

@@ -43,7 +43,7 @@ namespace BraroVel.Views
                 var targetURL = string.Format("{0}/index.html#pricing", Constant.ServerURL);
                 System.Diagnostics.Process.Start(targetURL);
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 var btn = sender as Button;
                 // If the pricing page cannot be opened, the support window title uses the button's

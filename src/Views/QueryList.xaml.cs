@@ -158,7 +158,7 @@ namespace BraroVel.Views
 
         private void Sp_MouseEnter(object sender, MouseEventArgs e)
         {
-            (sender as DockPanel).Background = (Brush)UcConfigCache.MouseEnterBrush();
+            (sender as DockPanel).Background = UcConfigCache.MouseEnterBrush();
         }
     }
 }

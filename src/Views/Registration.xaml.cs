@@ -561,9 +561,8 @@ namespace BraroVel.Views
             // Runs on a worker thread and touches no window state. The reply text becomes the
             // result unparsed.
             string body = JsonConvert.SerializeObject(arg);
-            string res = HttpUtil.Post(APIConstant.USER_REGISTER, body,
+            e.Result = HttpUtil.Post(APIConstant.USER_REGISTER, body,
                 null, APIConstant.DEFAULT_HEADER);
-            e.Result = res;
         }
         #endregion
         #endregion

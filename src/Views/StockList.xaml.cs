@@ -84,7 +84,7 @@ namespace BraroVel.Views
                         price.Text = npFInfo.priceStr();
                         pMoney.Text = npFInfo.incremenStr();
                         pPer.Text = npFInfo.incremenPerStr();
-                        var brush = pMoney.Foreground = pPer.Foreground = price.Foreground = name.Foreground = npFInfo.color();
+                        pMoney.Foreground = pPer.Foreground = price.Foreground = name.Foreground = npFInfo.color();
                         //提醒
                         if (npFInfo.ToAlert() && !alertCodes.Contains(npFInfo.code))
                         {
@@ -291,7 +291,7 @@ namespace BraroVel.Views
         private Image CreateMenuItemIcon(string imagePath)
         {
             Image image = new Image();
-            BitmapImage bitmap = new System.Windows.Media.Imaging.BitmapImage();
+            BitmapImage bitmap = new BitmapImage();
             bitmap.BeginInit();
             bitmap.UriSource = new Uri(string.Format("pack://application:,,,/{0}", imagePath));
             bitmap.EndInit();
